@@ -51,19 +51,21 @@ public class GameplaySceneLoader : MonoBehaviour
                     SetLoadingPercentage(this.displayProgress);
                 }
             }
-
-            //0.9 - 1 数值之间并不连续  0.9直接1
-            this.toProgress = 100;
-
-            // The target is set to 100 on every frame, so the counter climbs one step per frame
-            // regardless of real progress; activation is released exactly when it reaches 100.
-            if (this.displayProgress < this.toProgress)
+            else
             {
-                ++this.displayProgress;
-                SetLoadingPercentage(this.displayProgress);
-                if (this.displayProgress == 100)
+                //0.9 - 1 数值之间并不连续  0.9直接1
+                this.toProgress = 100;
+
+                // Once the load holds at 0.9 the target is 100, and the counter climbs one step per
+                // frame to it; activation is released exactly when it reaches 100.
+                if (this.displayProgress < this.toProgress)
                 {
-                    op.allowSceneActivation = true;
+                    ++this.displayProgress;
+                    SetLoadingPercentage(this.displayProgress);
+                    if (this.displayProgress == 100)
+                    {
+                        op.allowSceneActivation = true;
+                    }
                 }
             }
         }
