@@ -263,6 +263,8 @@ public class GameManager : Singleton<GameManager>
 
             if (touch.phase == TouchPhase.Began)
             {
+                dumpTouch(touch.position);
+                dumpTouchByEventSystem(touch.position);
             }
         }
     }
