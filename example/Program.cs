@@ -59,6 +59,7 @@ public static class Program
             Console.WriteLine(view.text);
         }
 
+        Host.Frame();
         string line;
         while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
         {
