@@ -245,12 +245,12 @@ public class GameManager : Singleton<GameManager>
     }
 
     /// <summary>
-    /// Pressing D saves debugLevel as the level and reloads the scene; this has no effect while
-    /// replaying or on a chosen shape.
+    /// Pressing D saves debugLevel, once set (not negative), as the level and reloads the scene;
+    /// this has no effect while replaying or on a chosen shape.
     /// </summary>
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.D))
+        if (Input.GetKeyDown(KeyCode.D) && debugLevel >= 0)
         {
             Level = debugLevel;
             SceneManager.LoadScene(SceneManager.GetActiveScene().name);
