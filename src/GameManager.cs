@@ -400,7 +400,7 @@ public class GameManager : Singleton<GameManager>
     /// </summary>
     public void CheckFSABTests()
     {
-        if (Level >= 3 && State == default(GameState))
+        if (Level >= 3 && State == GameState.SHAPING)
         {
             VoodooSauce.ShowInterstitial(NextState, false, "level_win");
         }
