@@ -361,8 +361,6 @@ public class GameManager : Singleton<GameManager>
 
     void dumpTouchByEventSystem(Vector3 pos)
     {
-        var localPosition = Camera.main.ScreenToWorldPoint(pos);
-
         PointerEventData data = new PointerEventData(EventSystem.current);
         data.position = pos;
 
